@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using ActionNames = NotificationCenter.ServiceProxy.Interfaces.Definitions.ActionNamesOfNotificationService;
+
+namespace LANLAREL.NotificationCenter.Win8.Source {
+	/// <summary>
+	/// Fixed English texts keyed by name, filled once when the class is first used.
+	/// </summary>
+	public  static class Constant{
+		 public const String DESC_DETAILS_POSTFIX = "...";
+		 public const String DEFAULT_TORRITIX_NOTIFICATION_TITLE = "Torritix Notifications";
+		 public const String DEFAULT_VIEW_DETAILS_DESC = "View Details";
+		 public const String DEFAULT_HIDDEN_DETAILS_DESC = "Hide Details";
+		 public const String DEFAULT_REMINDME_LATER_DESC = "Remind me later";
+		 public const String NOTIFICATION_TITLE_Key = "NotificationTextKey";
+		 public const String VIEW_DETAILS_Key = "ViewDetailsTextKey";
+		 public const String HIDDEN_DETAILS_Key = "HiddenDetailsTextKey";
+		 public const String REMINDME_LATER_Key = "RemindLaterTextKey";
+
+		 private static Dictionary<String, String> _textFiledDictionary;
+
+		 static Constant() {
+			 _textFiledDictionary = new Dictionary<String, String>();
+			 InitTextDictionaryByLau();
+		 }
+
+		 /// <summary>
+		 /// Dictionary.Add throws on a duplicate key, which would make the static constructor fail
+		 /// and the type unusable; every key must stay unique.
+		 /// </summary>
+		 private static void InitTextDictionaryByLau() {
+			 _textFiledDictionary.Add(NOTIFICATION_TITLE_Key, DEFAULT_TORRITIX_NOTIFICATION_TITLE);
+			 _textFiledDictionary.Add(VIEW_DETAILS_Key, DEFAULT_VIEW_DETAILS_DESC);
+			 _textFiledDictionary.Add(HIDDEN_DETAILS_Key, DEFAULT_HIDDEN_DETAILS_DESC);
+			 _textFiledDictionary.Add(REMINDME_LATER_Key, DEFAULT_REMINDME_LATER_DESC);
+		 }
+
+		 /// <summary>
+		 /// An unknown key returns null, because TryGetValue sets the out value to null on a miss.
+		 /// </summary>
+		 public static String GetTextFromResource(String key) {
+			 String text = String.Empty;
+			 _textFiledDictionary.TryGetValue(key, out text);
+			 return text;
+		 }
+		};
+}

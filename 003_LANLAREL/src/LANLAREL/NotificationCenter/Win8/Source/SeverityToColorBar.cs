@@ -1,0 +1,39 @@
+using System;
+using System.Windows.Data;
+using System.Windows.Media;
+using LANLAREL.NotificationCenter.Win8.TorritixFoundation.Notification.Model;
+using System.Windows;
+using System.Windows.Effects;
+namespace LANLAREL.NotificationCenter.Win8.Source{
+	/// <summary>
+	/// Picks the severity bar brush from the application resources.
+	/// </summary>
+	public  class SeverityToColorBar:IValueConverter{
+		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+			SolidColorBrush retString =Brushes.Transparent;
+			if (value==null) {
+				// A null value gives a transparent bar.
+				return retString;
+			}
+			NotificationSeverity severity = (NotificationSeverity)value;
+			switch (severity) {
+				case NotificationSeverity.Critical:
+					// A missing resource throws from FindResource; a resource that is not a
+					// SolidColorBrush gives null.
+					retString = Application.Current.FindResource("CriticalBarBrush") as SolidColorBrush;
+					break;
+				case NotificationSeverity.Recommended:
+					retString = Application.Current.FindResource("RecommendedBarBrush") as SolidColorBrush;
+					break;
+				case NotificationSeverity.Optional:
+					retString = Application.Current.FindResource("OptionalBarBrush") as SolidColorBrush;
+					break;
+			}
+			return retString;
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+			throw new NotSupportedException();
+		}
+	}
+}

@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.ServiceModel;
+using Torritix.Client.Framework;
+using Torritix.Client.Framework.Security.Client;
+using Torritix.Client.Framework.Singleton;
+using Torritix.Foundation.Plugins.Notification;
+using Torritix.Tribbles.Common.Logging.Logger;
+
+namespace LANLAREL.SDK.Notification {
+	/// <summary>
+	/// Callback client for the notification service: the service calls OnNotificationChanged on
+	/// this object through the duplex channel built in Proxy.
+	/// </summary>
+	public class NotificationEvent : INotificationSubscriptionAPI {
+		#region Property & field
+
+		private INotificationSubscriptionAPI client;
+		private string baseUri = @"net.pipe://localhost/Torritix Foundation Services/Notification/INotificationSubscriptionAPI";
+
+		public DelegateNotificationEvent FireNotificationEvent;
+
+		private INotificationSubscriptionAPI Proxy {
+			get {
+				if (client == null) {
+					// The channel is built with this instance as its callback context, so change
+					// notices arrive on this object.
+					ClientAgentFactory<INotificationSubscriptionAPI> factory = new ClientAgentFactory<INotificationSubscriptionAPI>(baseUri, new InstanceContext(this));
+					// If creating the channel throws, client stays null and Proxy returns null, so
+					// Connect and Disconnect then fail with a NullReferenceException.
+					Tryblock.Run(() => { client = factory.CreateChannel(); }, null, (ex) => {
+						if (client != null) {
+							client = null;
+						}
+					});
+				}
+				return client;
+			}
+		}
+
+		#endregion
+
+		#region Constructor
+		public NotificationEvent() { }
+
+		#endregion
+
+		#region Interface Impelement
+
+		public void Dispose() {
+		}
+
+		/// <summary>
+		/// Raised by the service; it does nothing when no handler is attached to
+		/// FireNotificationEvent.
+		/// </summary>
+		public void OnNotificationChanged(NotificationChangeType type, List<string> ids) {
+			if (FireNotificationEvent != null) {
+				FireNotificationEvent(type, ids);
+			}
+		}
+
+		public void OnShutdown() {
+		}
+
+		#endregion
+
+		#region Method
+
+		public void Connect(string appId) {
+			Proxy.Connect(appId);
+		}
+
+		public void Disconnect(string appId) {
+			Proxy.Disconnect(appId);
+		}
+
+		#endregion
+
+		public delegate void DelegateNotificationEvent(NotificationChangeType type, List<string> ids);
+	}
+}

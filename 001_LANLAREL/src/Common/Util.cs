@@ -3,6 +3,7 @@ namespace LANLAREL.Common
     using System;
     using System.Diagnostics;
     using System.Threading.Tasks;
+    using Torritix.Client.Framework;
 
     internal class Util
     {
@@ -47,7 +48,7 @@ namespace LANLAREL.Common
 
         public static void RestrictMemorySet()
         {
-            Process.GetCurrentProcess().MinWorkingSet = Process.GetCurrentProcess().MinWorkingSet;
+            Tryblock.Run(() => Process.GetCurrentProcess().MinWorkingSet = Process.GetCurrentProcess().MinWorkingSet);
         }
     }
 }

@@ -5,9 +5,9 @@ using LANLAREL.Common.Agent.Modules;
 using System.Threading;
 using System.Diagnostics;
 using LANLAREL.Common.Agent.Proxy;
-using LANLAREL.Common.Agent.Proxy.NotificationEventProxy;
+using static LANLAREL.Common.Agent.Proxy.NotificationEventProxy;
 using LANLAREL.NotificationAgent.Toast;
-using LANLAREL.Common.Agent.Proxy.NotificationEventProxy.Events;
+using static LANLAREL.Common.Agent.Proxy.NotificationEventProxy.Events;
 using log4net;
 using Torritix.Foundation.Plugins.Notification;
 using LANLAREL.Common;
@@ -116,7 +116,7 @@ namespace LANLAREL.Commn.Agent
                         {
                             Tryblock.Run(() =>
                             {
-                                var exePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LANLAREL.NotificationAlert.exe");
+                                var exePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LANLAREL.NotificationCenter.exe");
                                 Util.RunCommand(exePath, "/FromCIToast");
                             }, 
                             null, exception => {

@@ -43,6 +43,11 @@ namespace LANLAREL.SDK.Notification
             }
         }
 
+        public CommunicationState State
+        {
+            get { return client == null ? CommunicationState.Created : ((ICommunicationObject)client).State; }
+        }
+
         public void Dispose()
         {
             

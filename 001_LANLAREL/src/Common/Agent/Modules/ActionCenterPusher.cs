@@ -12,6 +12,8 @@ namespace LANLAREL.Common.Agent.Modules
     using Windows.Data.Xml.Dom;
     using Windows.UI.Notifications;
 
+    public delegate void DoActionDelegate(string id);
+
     internal class ActionCenterPusher
     {
         /// <summary>

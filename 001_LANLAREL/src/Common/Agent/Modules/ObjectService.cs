@@ -1,13 +1,6 @@
 using System;
-using Core.Extensions;
-using Core;
-using Core.App;
-using Core.App.Events;
-using Core.Branding;
 using LANLAREL.Common.Agent.Proxy;
-using LANLAREL.Common.Agent.CalorieWidget;
  
-using Core.Interop;
 using log4net;
 
 namespace LANLAREL.Common.Agent.Modules

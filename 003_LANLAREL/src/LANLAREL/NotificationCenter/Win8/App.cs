@@ -1,20 +1,16 @@
 using LANLAREL.NotificationCenter.Win8.Common;
 using LANLAREL.NotificationCenter.Win8.Source;
 using LANLAREL.SDK;
-using LANLAREL.SDK.Common;
-using LANLAREL.SDK.Hardware;
 using LANLAREL.UI;
 using log4net;
 using System;
 using System.Windows;
 using Torritix.Client.Framework;
 using Torritix.Foundation.Common.Utils;
-using Torritix.Tribbles.Chrono;
 using Torritix.Tribbles.Common;
 using Torritix.Tribbles.Common.Logging;
 using Torritix.Tribbles.Plugins.SelfUpdate.Updater.Utils;
 using NotificationCenter.ServiceProxy.Interfaces;
-using NotificationCenter.ServiceProxy.Interfaces.ObjectService;
 
 namespace LANLAREL.NotificationCenter.Win8
 {
@@ -62,11 +58,11 @@ namespace LANLAREL.NotificationCenter.Win8
 
         protected override void OnStartup(StartupEventArgs e)
         {
-            Tryblock.DefaultLog = new NotificationCenterLogger(LogService.Logger);
+            Tryblock.DefaultLog = new NotificationCenterLogger(ObjectService.LogService.Logger);
             // Startup stops here on Windows 10, and on Windows 7 or 8.1 when the branding query
             // returns one specific value.
             if (((OSHelper.IsWin7 || OSHelper.IsWin81) &&
-                 BrandingQuery.GetBranding() == "Alienware")
+                 BrandingQuery.GetBranding() == "Cyberel")
                 || OSHelper.IsWin10)
             {
                 MessageBox.Show("This file can not be executed separately");
@@ -98,6 +94,7 @@ namespace LANLAREL.NotificationCenter.Win8
                     SingleInstance.PassArgumentsToFirstInstance(arg);
                 }
                 App.Current.Shutdown();
+                return;
             }
 
             base.OnStartup(e);
@@ -180,7 +177,7 @@ namespace LANLAREL.NotificationCenter.Win8
 
         private static void NavigationByArgs(string arg)
         {
-            LogService.Logger.InfoFormat("Navigation args: {0}", arg);
+            ObjectService.LogService.Logger.InfoFormat("Navigation args: {0}", arg);
             if (ValidateArgs(arg))
             {
                 UINavigationHandler.ToMainUI(arg);

@@ -16,7 +16,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using LANLAREL.NotificationCenter.Win8.Controls;
 using NotificationCenter.ServiceProxy.Interfaces;
-using NotificationCenter.ServiceProxy.Interfaces.UINavigationHandler;
+using static NotificationCenter.ServiceProxy.Interfaces.UINavigationHandler;
 namespace LANLAREL.NotificationCenter.Win8
 {
     /// <summary>
@@ -34,6 +34,10 @@ namespace LANLAREL.NotificationCenter.Win8
         public MainWindow()
         {
             InitializeComponent();
+            foreach (string key in new[] { Constant.VIEW_DETAILS_Key, Constant.HIDDEN_DETAILS_Key, Constant.NO_NOTIFICATION_Key })
+            {
+                Resources[key] = Constant.GetTextFromResource(key);
+            }
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {

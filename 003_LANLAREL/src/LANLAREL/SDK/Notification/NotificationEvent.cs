@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using Torritix.Client.Framework;
 using Torritix.Client.Framework.Security.Client;
-using Torritix.Client.Framework.Singleton;
 using Torritix.Foundation.Plugins.Notification;
-using Torritix.Tribbles.Common.Logging.Logger;
 
 namespace LANLAREL.SDK.Notification {
 	/// <summary>
@@ -35,6 +33,10 @@ namespace LANLAREL.SDK.Notification {
 				}
 				return client;
 			}
+		}
+
+		public CommunicationState State {
+			get { return client == null ? CommunicationState.Created : ((ICommunicationObject)client).State; }
 		}
 
 		#endregion

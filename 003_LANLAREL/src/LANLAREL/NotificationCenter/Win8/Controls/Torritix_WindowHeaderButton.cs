@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
+using LANLAREL.NotificationAlert.Views;
 
 
 namespace LANLAREL.NotificationCenter.Win8.Controls

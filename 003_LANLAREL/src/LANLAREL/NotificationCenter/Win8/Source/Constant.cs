@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using ActionNames = NotificationCenter.ServiceProxy.Interfaces.Definitions.ActionNamesOfNotificationService;
 
 namespace LANLAREL.NotificationCenter.Win8.Source {
 	/// <summary>
@@ -13,10 +12,12 @@ namespace LANLAREL.NotificationCenter.Win8.Source {
 		 public const String DEFAULT_VIEW_DETAILS_DESC = "View Details";
 		 public const String DEFAULT_HIDDEN_DETAILS_DESC = "Hide Details";
 		 public const String DEFAULT_REMINDME_LATER_DESC = "Remind me later";
+		 public const String DEFAULT_NO_NOTIFICATION_DESC = "You have no notifications";
 		 public const String NOTIFICATION_TITLE_Key = "NotificationTextKey";
 		 public const String VIEW_DETAILS_Key = "ViewDetailsTextKey";
 		 public const String HIDDEN_DETAILS_Key = "HiddenDetailsTextKey";
 		 public const String REMINDME_LATER_Key = "RemindLaterTextKey";
+		 public const String NO_NOTIFICATION_Key = "NoNotificationTextKey";
 
 		 private static Dictionary<String, String> _textFiledDictionary;
 
@@ -34,6 +35,7 @@ namespace LANLAREL.NotificationCenter.Win8.Source {
 			 _textFiledDictionary.Add(VIEW_DETAILS_Key, DEFAULT_VIEW_DETAILS_DESC);
 			 _textFiledDictionary.Add(HIDDEN_DETAILS_Key, DEFAULT_HIDDEN_DETAILS_DESC);
 			 _textFiledDictionary.Add(REMINDME_LATER_Key, DEFAULT_REMINDME_LATER_DESC);
+			 _textFiledDictionary.Add(NO_NOTIFICATION_Key, DEFAULT_NO_NOTIFICATION_DESC);
 		 }
 
 		 /// <summary>

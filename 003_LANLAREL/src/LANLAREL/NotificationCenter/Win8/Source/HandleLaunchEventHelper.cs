@@ -2,16 +2,12 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using NotificationCenter.ServiceProxy.Interfaces;
-using ActionNames = NotificationCenter.ServiceProxy.Interfaces.Definitions.ActionNamesOfNotificationService;
 using ServiceProxy = NotificationCenter.ServiceProxy.Interfaces.ObjectService;
 using Torritix.Client.Framework;
 using Torritix.Tribbles.Plugins.SelfUpdate.Updater;
-using Torritix.Tribbles.Plugins.SelfUpdate.Contract;
-using Torritix.Tribbles.Plugins.SelfUpdate.Updater.Setting;
 using Torritix.Tribbles.Plugins.SelfUpdate.Updater.Utils;
 using Torritix.Tribbles.Common.Logging;
 using System.Management;
-using Torritix.Tribbles.Common.Logging.Logger;
 
 namespace LANLAREL.NotificationCenter.Win8.Source {
 	/// <summary>

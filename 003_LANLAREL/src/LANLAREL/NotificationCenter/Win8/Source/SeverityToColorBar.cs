@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Media;
-using LANLAREL.NotificationCenter.Win8.TorritixFoundation.Notification.Model;
 using System.Windows;
-using System.Windows.Effects;
 namespace LANLAREL.NotificationCenter.Win8.Source{
 	/// <summary>
 	/// Picks the severity bar brush from the application resources.

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using Torritix.Tribbles.Common.Logging;
-using Torritix.Tribbles.Common.Logging.Appender;
-using Torritix.Tribbles.Common.Logging.Extensions;
 using log4net;
 
 namespace Torritix.Tribbles.Plugins.SelfUpdate.Updater.Utils {

@@ -1,0 +1,92 @@
+// Stand-in for the maker's client framework (Torritix.Client.Framework): only the members the
+// programs call. ClientAgentFactory maps the service's net.pipe addresses onto net.tcp on this
+// machine, because Mono's WCF has no duplex over named pipes.
+using System;
+using System.ServiceModel;
+using Torritix.Tribbles.Common.Logging;
+
+namespace Torritix.Client.Framework
+{
+    public static class Tryblock
+    {
+        public static ILog DefaultLog { get; set; }
+
+        /// <summary>
+        /// Runs the action; an exception is logged to the given log or DefaultLog and handed to
+        /// onException. The final action always runs.
+        /// </summary>
+        public static void Run(Action action, ILog log = null, Action<Exception> onException = null, Action finalAction = null)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                var logger = log ?? DefaultLog;
+                if (logger != null)
+                {
+                    logger.Error(ex);
+                }
+                if (onException != null)
+                {
+                    onException(ex);
+                }
+            }
+            finally
+            {
+                if (finalAction != null)
+                {
+                    finalAction();
+                }
+            }
+        }
+    }
+}
+
+namespace Torritix.Client.Framework.Security.Client
+{
+    public class AppAuthenticationTimoutException : Exception
+    {
+    }
+
+    public class ClientAgentFactory<T>
+    {
+        public const string PortSetting = "STANDIN_PORT";
+        public const int DefaultPort = 8731;
+
+        private readonly EndpointAddress address;
+        private readonly InstanceContext callbackInstance;
+        private readonly NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+
+        public ClientAgentFactory(string address, InstanceContext callbackInstance = null, TimeSpan? timeout = null)
+        {
+            this.address = new EndpointAddress(MapAddress(address));
+            this.callbackInstance = callbackInstance;
+            if (timeout.HasValue)
+            {
+                binding.OpenTimeout = binding.SendTimeout = timeout.Value;
+            }
+        }
+
+        /// <summary>
+        /// net.pipe://localhost/&lt;path&gt; becomes net.tcp://localhost:&lt;port&gt;/&lt;path&gt;, the
+        /// port coming from the STANDIN_PORT setting.
+        /// </summary>
+        public static Uri MapAddress(string address)
+        {
+            var pipe = new Uri(address);
+            var port = Environment.GetEnvironmentVariable(PortSetting);
+            return new UriBuilder(pipe) { Scheme = "net.tcp", Port = string.IsNullOrEmpty(port) ? DefaultPort : int.Parse(port) }.Uri;
+        }
+
+        public T CreateChannel()
+        {
+            if (callbackInstance != null)
+            {
+                return new DuplexChannelFactory<T>(callbackInstance, binding, address).CreateChannel();
+            }
+            return new ChannelFactory<T>(binding, address).CreateChannel();
+        }
+    }
+}

@@ -80,13 +80,16 @@ namespace Torritix.Client.Framework.Security.Client
             return new UriBuilder(pipe) { Scheme = "net.tcp", Port = string.IsNullOrEmpty(port) ? DefaultPort : int.Parse(port) }.Uri;
         }
 
+        /// <summary>
+        /// Returns the channel opened, so that calls made on it at once from several threads all go through.
+        /// </summary>
         public T CreateChannel()
         {
-            if (callbackInstance != null)
-            {
-                return new DuplexChannelFactory<T>(callbackInstance, binding, address).CreateChannel();
-            }
-            return new ChannelFactory<T>(binding, address).CreateChannel();
+            var channel = callbackInstance != null
+                ? new DuplexChannelFactory<T>(callbackInstance, binding, address).CreateChannel()
+                : new ChannelFactory<T>(binding, address).CreateChannel();
+            ((ICommunicationObject)channel).Open();
+            return channel;
         }
     }
 }

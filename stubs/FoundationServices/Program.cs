@@ -219,8 +219,8 @@ namespace Torritix.FoundationServices
                 states[id] = state;
             }
             Console.WriteLine("SetActionState {0} {1}", id, state);
-            Notify(NotificationChangeType.ActionState, new List<string> { id });
             Notify(NotificationChangeType.Update, new List<string> { id });
+            Notify(NotificationChangeType.ActionState, new List<string> { id });
         }
 
         public NotificationActionState GetActionState(string id)

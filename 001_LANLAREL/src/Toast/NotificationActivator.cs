@@ -1,6 +1,5 @@
 namespace LANLAREL.NotificationAgent.Toast
 {
-    using System;
     using System.Runtime.InteropServices;
     using LANLAREL.Common.Agent.Modules;
     using Torritix.Client.Framework;

@@ -51,6 +51,7 @@ namespace Torritix.FoundationServices
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public class FoundationService : INotificationRetrieveAPI, INotificationSubscriptionAPI, IAppTelemetryApi, ISystemInfoApi
     {
+        private static readonly XmlSerializer DataFileFormat = new XmlSerializer(typeof(List<NotificationItem>), new XmlRootAttribute("Notifications"));
         private readonly object locker = new object();
         private readonly string dataFile;
         private readonly string windowsVersion;
@@ -96,7 +97,7 @@ namespace Torritix.FoundationServices
                 {
                     using (var reader = File.OpenRead(dataFile))
                     {
-                        loaded = (List<NotificationItem>)new XmlSerializer(typeof(List<NotificationItem>), new XmlRootAttribute("Notifications")).Deserialize(reader);
+                        loaded = (List<NotificationItem>)DataFileFormat.Deserialize(reader);
                     }
                 }
                 catch (Exception ex)
@@ -116,6 +117,7 @@ namespace Torritix.FoundationServices
                     states[item.Id] = NotificationActionState.Unacted;
                 }
                 items.RemoveAll(n => removed.Contains(n.Id));
+                removed.ForEach(id => states.Remove(id));
                 newCount += added.Count;
             }
             Console.WriteLine("Data file read: {0} added, {1} removed", added.Count, removed.Count);

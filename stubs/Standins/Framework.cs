@@ -1,8 +1,11 @@
 // Stand-in for the maker's client framework (Torritix.Client.Framework): only the members the
 // programs call. ClientAgentFactory maps the service's net.pipe addresses onto net.tcp on this
-// machine, because Mono's WCF has no duplex over named pipes.
+// machine, because Mono's WCF has no duplex over named pipes. A channel that has not opened within
+// a few seconds is aborted and made anew, because Mono's listener can leave an accepted connection
+// waiting until the next one arrives.
 using System;
 using System.ServiceModel;
+using System.Threading.Tasks;
 using Torritix.Tribbles.Common.Logging;
 
 namespace Torritix.Client.Framework
@@ -54,6 +57,7 @@ namespace Torritix.Client.Framework.Security.Client
     {
         public const string PortSetting = "STANDIN_PORT";
         public const int DefaultPort = 8731;
+        private static readonly TimeSpan OpenWait = TimeSpan.FromSeconds(3);
 
         private readonly EndpointAddress address;
         private readonly InstanceContext callbackInstance;
@@ -82,14 +86,24 @@ namespace Torritix.Client.Framework.Security.Client
 
         /// <summary>
         /// Returns the channel opened, so that calls made on it at once from several threads all go through.
+        /// Mono waits for ever for a connection its listener has not woken to, so a channel that is not
+        /// open within OpenWait is aborted, and a fresh one wakes the listener.
         /// </summary>
         public T CreateChannel()
         {
-            var channel = callbackInstance != null
-                ? new DuplexChannelFactory<T>(callbackInstance, binding, address).CreateChannel()
-                : new ChannelFactory<T>(binding, address).CreateChannel();
-            ((ICommunicationObject)channel).Open();
-            return channel;
+            while (true)
+            {
+                var channel = callbackInstance != null
+                    ? new DuplexChannelFactory<T>(callbackInstance, binding, address).CreateChannel()
+                    : new ChannelFactory<T>(binding, address).CreateChannel();
+                var open = Task.Run(() => ((ICommunicationObject)channel).Open());
+                if (Task.WaitAny(new Task[] { open }, OpenWait) == 0)
+                {
+                    open.GetAwaiter().GetResult();
+                    return channel;
+                }
+                ((ICommunicationObject)channel).Abort();
+            }
         }
     }
 }

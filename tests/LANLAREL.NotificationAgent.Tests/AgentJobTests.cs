@@ -36,14 +36,16 @@ namespace LANLAREL.NotificationAgent.Tests
                 server.Add("quiet", showToast: false);
                 server.Add("plain");
                 server.Add("iconic", iconPath: "/icons/iconic.png");
+                agent.WaitFor("launch=plain");
                 agent.WaitFor("launch=iconic");
 
+                // Each new notification is fetched and shown on a thread of its own, so in any order.
                 var placeholder = Path.Combine(server.Folder, "agent", "Resources", "toastImage.png");
                 Assert.Equal(new[]
                 {
-                    "[toast] app=Torritix Notifications title=Title of plain description=Description of plain image=" + placeholder + " launch=plain expires=2030-01-01T00:00:00",
                     "[toast] app=Torritix Notifications title=Title of iconic description=Description of iconic image=/icons/iconic.png launch=iconic expires=2030-01-01T00:00:00",
-                }, agent.Lines("[toast] app=").Select(line => line.Substring(0, line.IndexOf(".0000000"))));
+                    "[toast] app=Torritix Notifications title=Title of plain description=Description of plain image=" + placeholder + " launch=plain expires=2030-01-01T00:00:00",
+                }, agent.Lines("[toast] app=").Select(line => line.Substring(0, line.IndexOf(".0000000"))).OrderBy(line => line));
             }
         }
 

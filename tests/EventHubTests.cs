@@ -31,5 +31,20 @@ namespace LANLAREL.Tests
 
             Assert.Equal(new[] { "string first", "int 1", "other 1", "other 2" }, received);
         }
+
+        [Fact]
+        public void AHandlerThatUnsubscribesWhilePublishedLetsTheOthersRun()
+        {
+            var hub = new EventHub();
+            var once = new object();
+            var received = new List<string>();
+            hub.Subscribe<string>(once, text => { received.Add("once " + text); hub.Unsubscribe(once); });
+            hub.Subscribe<string>(this, text => received.Add("always " + text));
+
+            hub.Publish(this, "first");
+            hub.Publish(this, "second");
+
+            Assert.Equal(new[] { "once first", "always first", "always second" }, received);
+        }
     }
 }

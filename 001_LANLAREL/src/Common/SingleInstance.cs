@@ -112,9 +112,12 @@ namespace LANLAREL.Common
 
         protected virtual void Dispose(Boolean disposing)
         {
-            if (this.mutex != null && this.ownsMutex)
+            if (this.mutex != null)
             {
-                this.mutex.ReleaseMutex();
+                if (this.ownsMutex)
+                {
+                    this.mutex.ReleaseMutex();
+                }
                 this.mutex.Close();
                 this.mutex = null;
             }

@@ -28,7 +28,7 @@ namespace LANLAREL.Common
             {
                 if (string.IsNullOrEmpty(args))
                 {
-                    Process.Start(appPath);
+                    Process.Start(appPath)?.Dispose();
                 }
                 else
                 {
@@ -42,6 +42,7 @@ namespace LANLAREL.Common
                     };
 
                     p.Start();
+                    p.Dispose();
                 }
             });
         }

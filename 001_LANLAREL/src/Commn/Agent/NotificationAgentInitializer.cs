@@ -178,15 +178,18 @@ namespace LANLAREL.Commn.Agent
                         FileName = Environment.ExpandEnvironmentVariables(strFileName),
                         Arguments = Environment.ExpandEnvironmentVariables(strArguments)
                     };
-                    new Process()
+                    using (var process = new Process()
                     {
                         StartInfo = procStartInfo
-                    }.Start();
+                    })
+                    {
+                        process.Start();
+                    }
                 }
                 else
                 {
                     strTrim = Environment.ExpandEnvironmentVariables(strTrim);
-                    Process.Start(strTrim);
+                    Process.Start(strTrim)?.Dispose();
                 }
             }
             catch (Win32Exception ex)

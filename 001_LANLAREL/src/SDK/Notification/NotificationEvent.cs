@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Torritix.Foundation.Plugins.Notification;
 using Torritix.Client.Framework;
 using Torritix.Client.Framework.Security.Client;
+using System.Runtime.ExceptionServices;
 using System.ServiceModel;
 
 namespace LANLAREL.SDK.Notification
@@ -37,6 +38,7 @@ namespace LANLAREL.SDK.Notification
                         {
                             client = null;
                         }
+                        ExceptionDispatchInfo.Capture(ex).Throw();
                     });
                 }
                 return client;
@@ -50,7 +52,8 @@ namespace LANLAREL.SDK.Notification
 
         public void Dispose()
         {
-            
+            if (client != null)
+                ((ICommunicationObject)client).Abort();
         }
 
         public void Connect(string appId)

@@ -67,15 +67,12 @@ namespace LANLAREL.SDK.Notification
 
         public void Dispose()
         {
-            
+            Dispose(true);
         }
 
         protected virtual void Dispose(bool disposing)
         {
-            if (safeProxyRetrieve != null)
-            {
-                safeProxyRetrieve = null;
-            }
+            Abort();
         }
 
         public void Archive(string id)
@@ -147,6 +144,7 @@ namespace LANLAREL.SDK.Notification
         {
             if(safeProxyRetrieve != null)
                 ((ICommunicationObject)safeProxyRetrieve).Abort();
+            safeProxyRetrieve = null;
         }
     }
 }

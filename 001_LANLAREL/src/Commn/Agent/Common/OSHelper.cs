@@ -23,6 +23,7 @@ namespace LANLAREL.Commn.Agent.Common
 
                     p.Start();
                     String output = p.StandardOutput.ReadToEnd();
+                    p.Dispose();
 
                     Regex rx = new Regex(@"\d+(\.\d+)*");
 
@@ -49,7 +50,7 @@ namespace LANLAREL.Commn.Agent.Common
         {
             get
             {
-                return OSVersion.Major == 6 && OSVersion.Minor == 2 || OSVersion.Minor == 3;
+                return OSVersion.Major == 6 && (OSVersion.Minor == 2 || OSVersion.Minor == 3);
             }
         }
 

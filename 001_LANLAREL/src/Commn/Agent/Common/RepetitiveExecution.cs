@@ -24,7 +24,7 @@ namespace LANLAREL.Commn.Agent.Common{
                 }
                 catch (CommunicationException ex)
                 {
-                    Thread.Sleep(60*1000);  
+                    Thread.Sleep(interval);
                     if(!string.IsNullOrEmpty(exceptionMessage))
                     {
                         logger.Info(string.Format("{0} (retryCount {1}/{2})",exceptionMessage,tryCount,maxRetryCount));
@@ -43,7 +43,7 @@ namespace LANLAREL.Commn.Agent.Common{
                 }
                                
 
-            } while (tryCount++ < CommonConst.MaxTryCount && !CancelSubscriptionChannelTokenSource.IsCancellationRequested);
+            } while (tryCount++ < maxRetryCount && !CancelSubscriptionChannelTokenSource.IsCancellationRequested);
 
         }
 
@@ -58,10 +58,10 @@ namespace LANLAREL.Commn.Agent.Common{
                     {
                         action();
                         successful = true;
-                        Thread.Sleep(120 * 1000);
                     }
                     catch (CommunicationException)
                     {
+                        successful = false;
                         Thread.Sleep(60 * 1000);
                         if(!string.IsNullOrEmpty(exceptionMessage))
                         {

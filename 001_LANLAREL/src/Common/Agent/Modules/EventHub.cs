@@ -17,7 +17,7 @@ namespace LANLAREL.Common.Agent.Modules
             lock (locker)
             {
                 Cleanup();
-                foreach (var h in this.handlers.Where(a => a.Type.IsAssignableFrom(typeof(T))))
+                foreach (var h in this.handlers.Where(a => a.Type.IsAssignableFrom(typeof(T))).ToList())
                 {
                     try
                     {
@@ -26,7 +26,7 @@ namespace LANLAREL.Common.Agent.Modules
                     }
                     catch (System.NullReferenceException ex)
                     {
-                        logger.Debug(ex);
+                        logger.Error(ex);
                     }
                 }
 
@@ -53,7 +53,7 @@ namespace LANLAREL.Common.Agent.Modules
             {
                 Cleanup();
                 var matchedHandlers = from a in handlers
-                                      where a.Sender.Target.Equals(sender)
+                                      where Equals(a.Sender.Target, sender)
                                       select a;
 
                 foreach (var h in matchedHandlers.ToList())
@@ -69,7 +69,7 @@ namespace LANLAREL.Common.Agent.Modules
             {
                 Cleanup();
                 var matchedHandlers = from a in handlers
-                                      where a.Sender.Target.Equals(sender) && a.Type == typeof(T)
+                                      where Equals(a.Sender.Target, sender) && a.Type == typeof(T)
                                       select a;
 
                 if (handler != null)

@@ -39,6 +39,10 @@ namespace LANLAREL.Common.Agent.Proxy
             try
             {
                 CancelSubscriptionChannelTokenSource.Cancel();
+                if (subscribeClient != null)
+                {
+                    subscribeClient.Dispose();
+                }
             }
             catch
             {

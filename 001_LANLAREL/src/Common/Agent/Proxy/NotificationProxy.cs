@@ -30,8 +30,9 @@ namespace LANLAREL.Common.Agent.Proxy
             {
                 proxy.SetActionState(id, NotificationActionState.Read);
             }
-            catch
+            catch (Exception e)
             {
+                this.log.Info(string.Format("ERROR: Failed to mark the notification read. {0}", e.Message));
             }
             finally
             {

@@ -80,8 +80,8 @@ namespace LANLAREL.Common.Agent.Proxy
         {
             get
             {
-                bool win7OrWin8 = ( this.OSVersion.Major == 6 && this.OSVersion.Minor == 2 ) ||
-                ( this.OSVersion.Minor == 3 );
+                bool win7OrWin8 = this.OSVersion.Major == 6 &&
+                ( this.OSVersion.Minor == 2 || this.OSVersion.Minor == 3 );
 				bool win8 = (this.OSVersion.Major == 6 && this.OSVersion.Minor == 1);
 				return win7OrWin8 || win8;
             }

@@ -11,7 +11,7 @@ namespace LANLAREL.SDK
         private static object lockObj = new object();
         private IAppTelemetryApi safeProxy;
         /// <summary>
-        /// Creates the channel on first use and reuses it afterwards; the lock is static, so all
+        /// Creates the channel on first use and reuses it until it faults; the lock is static, so all
         /// instances share it.
         /// </summary>
         private IAppTelemetryApi Proxy
@@ -20,7 +20,7 @@ namespace LANLAREL.SDK
             {
                 lock (lockObj)
                 {
-                    if (safeProxy == null)
+                    if (safeProxy == null || ((ICommunicationObject)safeProxy).State == CommunicationState.Faulted)
                     {
                         // Get the pipe address of this service
                         string address = "net.pipe://localhost/Torritix Foundation Services/Internal/AppTelemetry/IAppTelemetryApi";

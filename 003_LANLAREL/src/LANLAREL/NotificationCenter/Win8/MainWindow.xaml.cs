@@ -29,6 +29,7 @@ namespace LANLAREL.NotificationCenter.Win8
         bool isLoaded = false;
         string deleteNotificationId = string.Empty;
         Point originPoint = new Point(0, 0);
+        double originOffset = 0;
         bool isHorizonAction = true;
         bool isTouchStrated = false;
         public MainWindow()
@@ -359,11 +360,12 @@ namespace LANLAREL.NotificationCenter.Win8
                     ps.StartInfo.FileName = System.Environment.ExpandEnvironmentVariables(appName);
                     ps.StartInfo.Arguments = System.Environment.ExpandEnvironmentVariables(arguments);
                     ps.Start();
+                    ps.Dispose();
                 }
                 else
                 {
                     commandLine = System.Environment.ExpandEnvironmentVariables(commandLine);
-                    Process.Start(commandLine);
+                    Process.Start(commandLine)?.Dispose();
                 }
             }, null, (ex) =>
             {
@@ -427,6 +429,7 @@ namespace LANLAREL.NotificationCenter.Win8
         {
             isHorizonAction = true;
             originPoint = e.GetTouchPoint(this).Position;
+            originOffset = svListView.VerticalOffset;
             isTouchStrated = true;
         }
         private void grdSwipeItem_TouchLeave(object sender, TouchEventArgs e)
@@ -449,7 +452,7 @@ namespace LANLAREL.NotificationCenter.Win8
             {
                 if (dx < 0 || Math.Abs(dy) > Math.Abs(dx) * 2)
                 {
-                    svListView.ScrollToVerticalOffset(svListView.VerticalOffset - dy / scrollSpeedRate);
+                    svListView.ScrollToVerticalOffset(originOffset - dy / scrollSpeedRate);
                 }
                 else
                 {
@@ -467,7 +470,7 @@ namespace LANLAREL.NotificationCenter.Win8
             }
             else
             {
-                svListView.ScrollToVerticalOffset(svListView.VerticalOffset - dy / scrollSpeedRate);
+                svListView.ScrollToVerticalOffset(originOffset - dy / scrollSpeedRate);
             }
         }
         private void DoSwipeComplete(object sender, Point p)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
 using System.ServiceModel;
 using Torritix.Client.Framework;
 using Torritix.Client.Framework.Security.Client;
@@ -23,12 +24,13 @@ namespace LANLAREL.SDK.Notification {
 					// The channel is built with this instance as its callback context, so change
 					// notices arrive on this object.
 					ClientAgentFactory<INotificationSubscriptionAPI> factory = new ClientAgentFactory<INotificationSubscriptionAPI>(baseUri, new InstanceContext(this));
-					// If creating the channel throws, client stays null and Proxy returns null, so
-					// Connect and Disconnect then fail with a NullReferenceException.
+					// If creating the channel throws, client stays null and the error reaches the
+					// caller of Connect or Disconnect.
 					Tryblock.Run(() => { client = factory.CreateChannel(); }, null, (ex) => {
 						if (client != null) {
 							client = null;
 						}
+						ExceptionDispatchInfo.Capture(ex).Throw();
 					});
 				}
 				return client;
@@ -49,6 +51,8 @@ namespace LANLAREL.SDK.Notification {
 		#region Interface Impelement
 
 		public void Dispose() {
+			if (client != null)
+				((ICommunicationObject)client).Abort();
 		}
 
 		/// <summary>

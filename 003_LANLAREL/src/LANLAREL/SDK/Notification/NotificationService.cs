@@ -18,11 +18,11 @@ namespace LANLAREL.SDK.Notification {
 		private string baseUri = @"net.pipe://localhost/Torritix Foundation Services/Notification/INotificationRetrieveAPI";
 
 		/// <summary>
-		/// Created lazily on first use and then reused for every later call.
+		/// Created lazily on first use and then reused for every later call until it faults.
 		/// </summary>
 		private INotificationRetrieveAPI ProxyRetrieve {
 			get {
-				if (safeProxyRetrieve == null) {
+				if (safeProxyRetrieve == null || ((ICommunicationObject)safeProxyRetrieve).State == CommunicationState.Faulted) {
 					ClientAgentFactory<INotificationRetrieveAPI> factory = new ClientAgentFactory<INotificationRetrieveAPI>(baseUri);
 					safeProxyRetrieve = factory.CreateChannel();
 				}
@@ -65,15 +65,14 @@ namespace LANLAREL.SDK.Notification {
 		}
 
 		public void Dispose() {
+			Dispose(true);
 		}
 
 		/// <summary>
-		/// Only drops the reference without closing the channel, and the public Dispose never calls
-		/// it.
+		/// Aborts the channel and drops the reference.
 		/// </summary>
 		protected virtual void Dispose(bool disposing) {
-			if (safeProxyRetrieve != null)
-				safeProxyRetrieve = null;
+			Abort();
 		}
 
 		public void Archive(string id) {
@@ -121,12 +120,13 @@ namespace LANLAREL.SDK.Notification {
 			}
 		}
 		/// <summary>
-		/// Abort tears the channel down at once instead of closing it gracefully; the reference is
-		/// kept afterwards.
+		/// Abort tears the channel down at once instead of closing it gracefully; the next call
+		/// makes a new one.
 		/// </summary>
 		public void Abort() {
 			if (safeProxyRetrieve != null)
 				((ICommunicationObject)safeProxyRetrieve).Abort();
+			safeProxyRetrieve = null;
 		}
 
 		#endregion

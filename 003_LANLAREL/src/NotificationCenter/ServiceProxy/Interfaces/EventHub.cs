@@ -16,7 +16,8 @@ namespace NotificationCenter.ServiceProxy.Interfaces
 
         /// <summary>
         /// Handlers whose subscribed type is T or a base of T are called, all while the lock is
-        /// held, so a handler that publishes again re-enters on the same thread.
+        /// held, so a handler that publishes again re-enters on the same thread; they are taken
+        /// from a copy of the list, which such a handler may change.
         /// </summary>
         public void Publish<T>(object sender, T data = default(T))
         {
@@ -28,20 +29,20 @@ namespace NotificationCenter.ServiceProxy.Interfaces
                 foreach (Handler handler in handlers.Where(a =>
                 {
                     return a.Type.IsAssignableFrom(typeof(T));
-                }))
+                }).ToList())
                 {
                     try
                     {
                         // The cast yields null when the handler was registered for a base type,
-                        // and the call then throws NullReferenceException, which is only logged;
-                        // other exceptions reach the caller.
+                        // and the call then throws NullReferenceException, which is logged as an
+                        // error; other exceptions reach the caller.
                         Action<T> action = handler.Action as Action<T>;
 
                         action.Invoke(data);
                     }
                     catch (NullReferenceException ex)
                     {
-                        logger.Debug(ex);
+                        logger.Error(ex);
                     }
                 }
             }
@@ -70,8 +71,8 @@ namespace NotificationCenter.ServiceProxy.Interfaces
             {
                 Cleanup();
 
-                // Cleanup runs first so Target is non-null here for every remaining handler.
-                var removing = handlers.Where(a => a.Sender.Target.Equals(sender));
+                // A sender collected after Cleanup has a null Target, which matches no sender.
+                var removing = handlers.Where(a => Equals(a.Sender.Target, sender));
 
                 foreach (var item in removing.ToList())
                 {
@@ -86,7 +87,7 @@ namespace NotificationCenter.ServiceProxy.Interfaces
             {
                 Cleanup();
 
-                var removing = handlers.Where(a => a.Sender.Target.Equals(sender) && a.Type == typeof(T));
+                var removing = handlers.Where(a => Equals(a.Sender.Target, sender) && a.Type == typeof(T));
 
                 if (handler != null)
                 {

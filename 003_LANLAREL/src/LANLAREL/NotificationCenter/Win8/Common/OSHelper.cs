@@ -25,6 +25,7 @@ namespace LANLAREL.NotificationCenter.Win8.Common
                     p.StartInfo.UseShellExecute = false;
                     p.Start();
                     string str = p.StandardOutput.ReadToEnd();
+                    p.Dispose();
                     // Takes the first run of dotted digits in the "ver" output, for example
                     // "10.0.19045" becomes major 10, minor 0.
                     Regex regex = new Regex(@"\d+(\.\d+)*");
@@ -55,9 +56,8 @@ namespace LANLAREL.NotificationCenter.Win8.Common
         {
             get
             {
-                // && binds tighter than ||, so any version with minor 3 passes regardless of its
-                // major number.
-                return (OSVersion.Major == 6 && OSVersion.Minor == 2 || OSVersion.Minor == 3);
+                // Windows 8 (6.2) and 8.1 (6.3).
+                return (OSVersion.Major == 6 && (OSVersion.Minor == 2 || OSVersion.Minor == 3));
             }
         }
 

@@ -37,7 +37,8 @@ namespace LANLAREL.NotificationCenter.Win8.Common
 
         public void Dispose()
         {
-            // Releases the mutex only in the owning instance; the flag passed here is not read.
+            // Releases the mutex only in the owning instance, and closes it in every instance; the
+            // flag passed here is not read.
             Dispose(disposing: false);
         }
 
@@ -122,10 +123,10 @@ namespace LANLAREL.NotificationCenter.Win8.Common
 
         protected virtual void Dispose(bool disposing)
         {
-            if (mutex != null && ownsMutex)
+            if (mutex != null)
             {
-
-                mutex.ReleaseMutex();
+                if (ownsMutex)
+                    mutex.ReleaseMutex();
                 mutex.Close();
                 mutex = null;
             }

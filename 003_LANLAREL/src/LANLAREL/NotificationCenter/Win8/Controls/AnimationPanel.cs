@@ -66,9 +66,9 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
                     child.RenderTransform = trans;
                 }
 
-                // If an animation was already playing, we were probably asked to re-arrange our children because one has gotten smaller.
-                // We should remember where we're supposed to start to animate children smoothly up into the empty space.
-                if (trans.Y != 0)
+                // If the child is not at its position, we were probably asked to re-arrange our children because one has gotten smaller
+                // or one was inserted above it. We animate it smoothly from where it is into its position.
+                if (trans.Y != nextPosition.Y)
                 {
                     trans.BeginAnimation(TranslateTransform.YProperty,
                         new DoubleAnimation(nextPosition.Y, defDuration));

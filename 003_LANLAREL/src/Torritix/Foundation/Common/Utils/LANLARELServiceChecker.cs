@@ -52,6 +52,7 @@ namespace Torritix.Foundation.Common.Utils
                         bStartStatus = true;
                     }
                 });
+            psc.Dispose();
             return bStartStatus;
         }
 
@@ -116,11 +117,13 @@ namespace Torritix.Foundation.Common.Utils
             {
                 // A zero exit code is confirmed by a successful subscription, not by the service
                 // status.
+                syscmdProcess.Dispose();
                 return DetectServiceStatus();
             }
             else
             {
                 logger.Info("Failed to start the Torritix Foundation Services (dfssvc). Exit Code: " + syscmdProcess.ExitCode);
+                syscmdProcess.Dispose();
                 MessageBox.Show("Failed to start the Torritix Foundation Services (dfssvc).");
                 return false;
             }

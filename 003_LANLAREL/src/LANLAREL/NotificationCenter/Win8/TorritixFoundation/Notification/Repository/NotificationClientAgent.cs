@@ -79,6 +79,10 @@ namespace LANLAREL.NotificationCenter.Win8.TorritixFoundation.Notification.Repos
             Tryblock.Run(() =>
             {
                 CancelSubscriptionChannelTokenSource.Cancel();
+                if (subscribeClient != null)
+                {
+                    subscribeClient.Dispose();
+                }
             });
         }
 

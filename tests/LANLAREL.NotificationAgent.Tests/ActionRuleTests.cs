@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using LANLAREL.Commn.Agent;
+using LANLAREL.Common.Agent;
 using LANLAREL.Tests;
 using Xunit;
 

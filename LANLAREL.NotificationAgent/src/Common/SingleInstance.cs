@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using System.IO;
 using Torritix.Client.Framework;
 using log4net;
-using LANLAREL.Commn.Agent.Common;
+using LANLAREL.Common.Agent.Common;
 
 namespace LANLAREL.Common
 {

@@ -1,7 +1,5 @@
 namespace LANLAREL.Common.Agent
 {
-    using Common = Commn.Agent.Common;
-    using LANLAREL.Commn.Agent;
     using LANLAREL.Common.Agent.Modules;
     using log4net;
 

@@ -7,7 +7,7 @@ namespace LANLAREL.Common.Agent.Modules
     using System.Runtime.InteropServices.WindowsRuntime;
     using System.Threading;
     using Torritix.Foundation.Plugins.Notification;
-    using LANLAREL.Commn.Agent.Common;
+    using LANLAREL.Common.Agent.Common;
     using log4net;
     using Windows.Data.Xml.Dom;
     using Windows.UI.Notifications;

@@ -15,7 +15,7 @@ using System.ComponentModel;
 using System.IO;
 using Torritix.Client.Framework;
 
-namespace LANLAREL.Commn.Agent
+namespace LANLAREL.Common.Agent
 {
     internal class NotificationAgentInitializer
     {

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using log4net;
 using System.ServiceModel;
 
-namespace LANLAREL.Commn.Agent.Common{
+namespace LANLAREL.Common.Agent.Common{
     class RepetitiveExecution
     {
         static ILog logger = ObjectService.Logger;

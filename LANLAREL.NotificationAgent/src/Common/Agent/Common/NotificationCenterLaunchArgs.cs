@@ -1,4 +1,4 @@
-namespace LANLAREL.Commn.Agent.Common
+namespace LANLAREL.Common.Agent.Common
 {
     public class NotificationCenterLaunchArgs
     {

@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
 
-namespace LANLAREL.Commn.Agent.Common
+namespace LANLAREL.Common.Agent.Common
 {
     class OSHelper
     {

@@ -101,11 +101,11 @@ namespace LANLAREL.NotificationCenter.Tests
         public void NavigationPublishesItsArgument()
         {
             string received = null;
-            ObjectService.EventBus.Subscribe<UINavigationHandler.ToMainUIEvent>(ObjectService.GloabalSender, e => received = e.AdditionalData);
+            ObjectService.EventBus.Subscribe<UINavigationHandler.ToMainUIEvent>(ObjectService.GlobalSender, e => received = e.AdditionalData);
 
             UINavigationHandler.ToMainUI("/FromCIToast");
 
-            ObjectService.EventBus.Unsubscribe<UINavigationHandler.ToMainUIEvent>(ObjectService.GloabalSender);
+            ObjectService.EventBus.Unsubscribe<UINavigationHandler.ToMainUIEvent>(ObjectService.GlobalSender);
             Assert.Equal("/FromCIToast", received);
         }
 

@@ -10,10 +10,10 @@ namespace LANLAREL.Common.Agent
 
         public void ProcessStartupParameter(string[] e)
         {
-            bool receievedArgs = e.Length > 0;
-            string arg = receievedArgs ? e[0] : string.Empty;
+            bool receivedArgs = e.Length > 0;
+            string arg = receivedArgs ? e[0] : string.Empty;
 
-            if (receievedArgs)
+            if (receivedArgs)
             {
                 logger.InfoFormat("ArgumentsReceived: {0}.", arg);
                 if (Common.NotificationCenterLaunchArgs.Match(arg, Common.NotificationCenterLaunchArgs.FromShortcut))

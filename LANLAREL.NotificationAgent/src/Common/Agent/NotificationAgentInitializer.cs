@@ -23,7 +23,7 @@ namespace LANLAREL.Common.Agent
 
         public static void SetupAgent()
         {
-            StartRecieveNotification();
+            StartReceiveNotification();
             if (ObjectService.SystemInfoProxy.OsWin10)
             {
                 InstallNotificationPusherOnWin10();
@@ -34,9 +34,9 @@ namespace LANLAREL.Common.Agent
             }
 
         }
-        private static void StartRecieveNotification()
+        private static void StartReceiveNotification()
         {
-            ObjectService.EventBus.Subscribe<NewNotificationReadEvent>(ObjectService.GloabalSender, _ =>
+            ObjectService.EventBus.Subscribe<NewNotificationReadEvent>(ObjectService.GlobalSender, _ =>
             {
                 logger.Info("Trigger read new notification.");
                 //do nothing
@@ -51,10 +51,10 @@ namespace LANLAREL.Common.Agent
 
             NotificationActivator.Initialize();
 
-            ObjectService.EventBus.Subscribe<NewNotificationRecivedEvent>(
-                ObjectService.GloabalSender, (NewNotificationRecivedEvent arg) =>
+            ObjectService.EventBus.Subscribe<NewNotificationReceivedEvent>(
+                ObjectService.GlobalSender, (NewNotificationReceivedEvent arg) =>
                 {
-                    logger.Debug("NewNotificationRecivedEvent on win 10.");
+                    logger.Debug("NewNotificationReceivedEvent on win 10.");
                     if (arg == null || arg.Ids == null || arg.Ids.Length == 0)
                     {
                         return;
@@ -83,9 +83,9 @@ namespace LANLAREL.Common.Agent
 
         private static void InstallNotificationPopupOnWin8()
         {
-            ObjectService.EventBus.Subscribe<NewNotificationRecivedEvent>(
-                ObjectService.GloabalSender, 
-                (NewNotificationRecivedEvent a) =>
+            ObjectService.EventBus.Subscribe<NewNotificationReceivedEvent>(
+                ObjectService.GlobalSender, 
+                (NewNotificationReceivedEvent a) =>
                 {
                     logger.Info("Trigger alert new notification.");
                     if (a == null || a.Ids == null || a.Ids.Length == 0)
@@ -128,16 +128,16 @@ namespace LANLAREL.Common.Agent
                 });
         }
 
-        private static bool DoAction(string actionURl)
+        private static bool DoAction(string actionUrl)
         {
             var action = true;
 
-            if (string.IsNullOrWhiteSpace(actionURl))
+            if (string.IsNullOrWhiteSpace(actionUrl))
             {
                 return action;
             }
 
-            var strTrim = actionURl.Trim();
+            var strTrim = actionUrl.Trim();
 
             string strFileName = null;
             string strArguments = null;

@@ -21,7 +21,7 @@ namespace LANLAREL.Common.Agent.Modules
         private static SystemInfoProxy systemInfoProxy = null;
         private static ActionCenterPusher actionCenterPusher = null;
         private static LogEventAgent logEvent = null;
-        public static object GloabalSender = new Object();
+        public static object GlobalSender = new Object();
 
         /// <summary>
         /// Each lazy getter below builds its object on first read and returns that same object

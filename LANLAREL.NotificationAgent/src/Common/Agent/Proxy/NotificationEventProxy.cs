@@ -66,7 +66,7 @@ namespace LANLAREL.Common.Agent.Proxy
             {
                 if (NotificationChangeType.Add == type || NotificationChangeType.None == type)
                 {
-                    ObjectService.EventBus.Publish(this, new Events.NewNotificationRecivedEvent { Ids = ids.ToArray() });
+                    ObjectService.EventBus.Publish(this, new Events.NewNotificationReceivedEvent { Ids = ids.ToArray() });
                 }
 
                 if (NotificationChangeType.ActionState == type)
@@ -126,7 +126,7 @@ namespace LANLAREL.Common.Agent.Proxy
             {
             }
 
-            public class NewNotificationRecivedEvent
+            public class NewNotificationReceivedEvent
             {
                 public string[] Ids { get; set; }
             }

@@ -31,7 +31,7 @@ namespace LANLAREL.NotificationCenter.Win8
         Point originPoint = new Point(0, 0);
         double originOffset = 0;
         bool isHorizonAction = true;
-        bool isTouchStrated = false;
+        bool isTouchStarted = false;
         public MainWindow()
         {
             InitializeComponent();
@@ -75,7 +75,7 @@ namespace LANLAREL.NotificationCenter.Win8
                 });
             logger.Debug("Start to subscribe service.");
             client.StartAsync();
-            ObjectService.EventBus.Subscribe<ToMainUIEvent>(ObjectService.GloabalSender, (i) =>
+            ObjectService.EventBus.Subscribe<ToMainUIEvent>(ObjectService.GlobalSender, (i) =>
             {
                 NotificationRepository.ResetsNewNotification();
                 ObjectService.LogService.Logger.InfoFormat("ARGUMENT_NAV_TO_MAIN show mainui triggered.");
@@ -154,7 +154,7 @@ namespace LANLAREL.NotificationCenter.Win8
             WrapNotification notifi = new WrapNotification()
             {
                 Id = source.Id,
-                Severity = GetNottifiSeverity(source.Severity),
+                Severity = GetNotificationSeverity(source.Severity),
                 Title = (string.IsNullOrWhiteSpace(source.Title) ? string.Empty : source.Title.Trim(charspin).TrimStart(' ')),
                 Description = string.IsNullOrWhiteSpace(source.Description) ? string.Empty : source.Description.Trim(charspin).TrimStart(' '),
                 Actiontext = string.IsNullOrWhiteSpace(source.Action1Text) ? "OK" : source.Action1Text,
@@ -164,7 +164,7 @@ namespace LANLAREL.NotificationCenter.Win8
             };
             return notifi;
         }
-        private NotificationSeverity GetNottifiSeverity(string strSeverity)
+        private NotificationSeverity GetNotificationSeverity(string strSeverity)
         {
             NotificationSeverity severity = NotificationSeverity.Optional;
             if (string.IsNullOrWhiteSpace(strSeverity))
@@ -238,7 +238,7 @@ namespace LANLAREL.NotificationCenter.Win8
             }
             e.Handled = true;
         }
-        private WrapNotification GetCurrnetNotification(object sender)
+        private WrapNotification GetCurrentNotification(object sender)
         {
             WrapNotification notifi = null;
             FrameworkElement element = sender as FrameworkElement;
@@ -254,7 +254,7 @@ namespace LANLAREL.NotificationCenter.Win8
         }
         private void btnViewHideDetail_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            WrapNotification notifi = GetCurrnetNotification(sender);
+            WrapNotification notifi = GetCurrentNotification(sender);
             if (notifi != null)
             {
                 if (notifi.DescViewMode == DescDetailsViewMode.ViewDetailsTextKey)
@@ -269,7 +269,7 @@ namespace LANLAREL.NotificationCenter.Win8
         }
         private void tbAction_Click(object sender, RoutedEventArgs e)
         {
-            WrapNotification notifi = GetCurrnetNotification(sender);
+            WrapNotification notifi = GetCurrentNotification(sender);
             if (notifi != null)
             {
                 if (DoAction(notifi.ActionUrl))
@@ -287,7 +287,7 @@ namespace LANLAREL.NotificationCenter.Win8
         }
         private void tbRemindMe_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            WrapNotification notifi = GetCurrnetNotification(sender);
+            WrapNotification notifi = GetCurrentNotification(sender);
             if (notifi != null)
             {
                 Tryblock.Run(() =>
@@ -302,7 +302,7 @@ namespace LANLAREL.NotificationCenter.Win8
         }
         private void imgCloseNotification_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            WrapNotification notifi = GetCurrnetNotification(sender);
+            WrapNotification notifi = GetCurrentNotification(sender);
             if (notifi != null)
             {
                 Tryblock.Run(() =>
@@ -320,14 +320,14 @@ namespace LANLAREL.NotificationCenter.Win8
         protected override void OnManipulationBoundaryFeedback(ManipulationBoundaryFeedbackEventArgs e)
         {
         }
-        private bool DoAction(string actionURl)
+        private bool DoAction(string actionUrl)
         {
             bool isSuccess = true;
-            if (string.IsNullOrWhiteSpace(actionURl))
+            if (string.IsNullOrWhiteSpace(actionUrl))
             {
                 return isSuccess;
             }
-            string commandLine = actionURl.Trim();
+            string commandLine = actionUrl.Trim();
             string appName = null;
             string arguments = null;
             Tryblock.Run(delegate
@@ -414,14 +414,14 @@ namespace LANLAREL.NotificationCenter.Win8
 
         private void grdSwipeItem_TouchUp(object sender, TouchEventArgs e)
         {
-            if (isTouchStrated)
+            if (isTouchStarted)
             {
                 if (isHorizonAction)
                 {
                     DoSwipeComplete(sender, e.GetTouchPoint(this).Position);
                 }
             }
-            isTouchStrated = false;
+            isTouchStarted = false;
             originPoint = new Point(0, 0);
             e.Handled = true;
         }
@@ -430,15 +430,15 @@ namespace LANLAREL.NotificationCenter.Win8
             isHorizonAction = true;
             originPoint = e.GetTouchPoint(this).Position;
             originOffset = svListView.VerticalOffset;
-            isTouchStrated = true;
+            isTouchStarted = true;
         }
         private void grdSwipeItem_TouchLeave(object sender, TouchEventArgs e)
         {
-            if (isTouchStrated)
+            if (isTouchStarted)
             {
                 DoSwipeComplete(sender, e.GetTouchPoint(this).Position);
             }
-            isTouchStrated = false;
+            isTouchStarted = false;
             isHorizonAction = false;
         }
 

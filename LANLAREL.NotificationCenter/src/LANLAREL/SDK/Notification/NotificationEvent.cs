@@ -48,7 +48,7 @@ namespace LANLAREL.SDK.Notification {
 
 		#endregion
 
-		#region Interface Impelement
+		#region Interface Implementation
 
 		public void Dispose() {
 			if (client != null)

@@ -11,7 +11,7 @@ namespace NotificationCenter.ServiceProxy.Interfaces
         /// A shared sender object that stays alive for the process, so its subscriptions are never
         /// dropped as collected.
         /// </summary>
-        public static readonly object GloabalSender = new object();
+        public static readonly object GlobalSender = new object();
         private static EventHub eventManager = new EventHub();
 
         public static EventHub EventBus

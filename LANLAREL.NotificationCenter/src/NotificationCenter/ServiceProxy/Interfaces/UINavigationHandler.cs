@@ -15,7 +15,7 @@ namespace NotificationCenter.ServiceProxy.Interfaces
             }
 
             // With blank data the published argument is null, and handlers still run with null.
-            ObjectService.EventBus.Publish(ObjectService.GloabalSender, argument);
+            ObjectService.EventBus.Publish(ObjectService.GlobalSender, argument);
         }
 
         public class ToMainUIEvent

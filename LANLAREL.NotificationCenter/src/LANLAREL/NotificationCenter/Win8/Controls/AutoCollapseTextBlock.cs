@@ -125,8 +125,8 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
 
                 // Splitting on both '\r' and '\n' with empty entries removed makes a CRLF pair
                 // count as one break and skips blank lines.
-                string[] allTextArry = this.Text.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                if (allTextArry.Length > describeMaximumLines)
+                string[] allTextArray = this.Text.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                if (allTextArray.Length > describeMaximumLines)
                 {
                     IsNeedMulLine = true;
                     this.SourceText = this.Text;
@@ -134,7 +134,7 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
                     // "a\r\nb".
                     for (int i = 0; i < describeMaximumLines; i++)
                     {
-                        this.SubstringText += allTextArry[i];
+                        this.SubstringText += allTextArray[i];
                         if (i < (describeMaximumLines - 1))
                         {
                             this.SubstringText += "\r\n";

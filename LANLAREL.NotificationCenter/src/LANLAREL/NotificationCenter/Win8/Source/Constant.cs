@@ -19,10 +19,10 @@ namespace LANLAREL.NotificationCenter.Win8.Source {
 		 public const String REMINDME_LATER_Key = "RemindLaterTextKey";
 		 public const String NO_NOTIFICATION_Key = "NoNotificationTextKey";
 
-		 private static Dictionary<String, String> _textFiledDictionary;
+		 private static Dictionary<String, String> _textFieldDictionary;
 
 		 static Constant() {
-			 _textFiledDictionary = new Dictionary<String, String>();
+			 _textFieldDictionary = new Dictionary<String, String>();
 			 InitTextDictionaryByLau();
 		 }
 
@@ -31,11 +31,11 @@ namespace LANLAREL.NotificationCenter.Win8.Source {
 		 /// and the type unusable; every key must stay unique.
 		 /// </summary>
 		 private static void InitTextDictionaryByLau() {
-			 _textFiledDictionary.Add(NOTIFICATION_TITLE_Key, DEFAULT_TORRITIX_NOTIFICATION_TITLE);
-			 _textFiledDictionary.Add(VIEW_DETAILS_Key, DEFAULT_VIEW_DETAILS_DESC);
-			 _textFiledDictionary.Add(HIDDEN_DETAILS_Key, DEFAULT_HIDDEN_DETAILS_DESC);
-			 _textFiledDictionary.Add(REMINDME_LATER_Key, DEFAULT_REMINDME_LATER_DESC);
-			 _textFiledDictionary.Add(NO_NOTIFICATION_Key, DEFAULT_NO_NOTIFICATION_DESC);
+			 _textFieldDictionary.Add(NOTIFICATION_TITLE_Key, DEFAULT_TORRITIX_NOTIFICATION_TITLE);
+			 _textFieldDictionary.Add(VIEW_DETAILS_Key, DEFAULT_VIEW_DETAILS_DESC);
+			 _textFieldDictionary.Add(HIDDEN_DETAILS_Key, DEFAULT_HIDDEN_DETAILS_DESC);
+			 _textFieldDictionary.Add(REMINDME_LATER_Key, DEFAULT_REMINDME_LATER_DESC);
+			 _textFieldDictionary.Add(NO_NOTIFICATION_Key, DEFAULT_NO_NOTIFICATION_DESC);
 		 }
 
 		 /// <summary>
@@ -43,7 +43,7 @@ namespace LANLAREL.NotificationCenter.Win8.Source {
 		 /// </summary>
 		 public static String GetTextFromResource(String key) {
 			 String text = String.Empty;
-			 _textFiledDictionary.TryGetValue(key, out text);
+			 _textFieldDictionary.TryGetValue(key, out text);
 			 return text;
 		 }
 		};

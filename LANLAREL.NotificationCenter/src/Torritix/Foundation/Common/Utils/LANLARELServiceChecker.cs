@@ -137,7 +137,7 @@ namespace Torritix.Foundation.Common.Utils
             {
                 logger.Info("Create service monitor task.");
 
-                int interVal = 5000;    //5s
+                int interval = 5000;    //5s
                 const int retryTimes = 10;
                 int tryCounter = 0;
                 bool success = false;
@@ -147,8 +147,8 @@ namespace Torritix.Foundation.Common.Utils
                 {
                     Action  subscribeAction =() =>
                     {
-                        NotificationClientAgent notificationclient = new NotificationClientAgent();
-                        notificationclient.Subscribe();
+                        NotificationClientAgent notificationClient = new NotificationClientAgent();
+                        notificationClient.Subscribe();
                         logger.Info("Subscribe success. try counter: " + tryCounter);
                         success = true;
                     };
@@ -157,7 +157,7 @@ namespace Torritix.Foundation.Common.Utils
                         ex =>
                         {
                             logger.Info("Subscribe failed. try counter:" + tryCounter);
-                            Thread.Sleep(interVal);
+                            Thread.Sleep(interval);
                         });
                     tryCounter++;
                 }

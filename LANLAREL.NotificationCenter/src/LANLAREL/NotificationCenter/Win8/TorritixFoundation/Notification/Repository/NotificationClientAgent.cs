@@ -110,7 +110,7 @@ namespace LANLAREL.NotificationCenter.Win8.TorritixFoundation.Notification.Repos
                     // state-change event.
                     if (type == NotificationChangeType.Add || NotificationChangeType.Update == type)
                     {
-                        ObjectService.EventBus.Publish(this, new NewNotificationRecivedEvent() { Ids = ids.ToArray() });
+                        ObjectService.EventBus.Publish(this, new NewNotificationReceivedEvent() { Ids = ids.ToArray() });
                     }
 
                     ObjectService.EventBus.Publish(this, new LocalNotificationStateChangedEvent() { Ids = ids.ToArray(), ChangeType = type });
@@ -123,7 +123,7 @@ namespace LANLAREL.NotificationCenter.Win8.TorritixFoundation.Notification.Repos
             Application.Current.Dispatcher.Invoke(Application.Current.Shutdown);
         }
 
-        public class NewNotificationRecivedEvent
+        public class NewNotificationReceivedEvent
         {
             public string[] Ids { get; set; }
 

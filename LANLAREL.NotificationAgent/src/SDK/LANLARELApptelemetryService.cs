@@ -37,7 +37,7 @@ namespace LANLAREL.SDK
         public Response LogClickEvent(string clickItemName, string itemName, string appVersion = null, string apiKey = null, string secretKey = null)
         {
             var proxy = Proxy;
-            var testobj = new ClickEventObj
+            var clickEvent = new ClickEventObj
             {
                 ClickItemName = clickItemName,
                 ItemName = itemName,
@@ -45,13 +45,13 @@ namespace LANLAREL.SDK
                 ApiKey = apiKey,
                 SecretKey = secretKey
             };
-            return proxy.LogClickEvent(testobj);
+            return proxy.LogClickEvent(clickEvent);
         }
 
         public Response LogCustomEvent(string eventName, string eventData, string appVersion = null, string apiKey = null, string secretKey = null)
         {
             var proxy = Proxy;
-            var testobj = new CustomEventObj
+            var eventObj = new CustomEventObj
             {
                 EventName = eventName,
                 EventData = eventData,
@@ -59,13 +59,13 @@ namespace LANLAREL.SDK
                 ApiKey = apiKey,
                 SecretKey = secretKey
             };
-            return proxy.LogCustomEvent(testobj);
+            return proxy.LogCustomEvent(eventObj);
         }
 
         public Response LogNotificationEvent(string name, string text, string appVersion = null, string apiKey = null, string secretKey = null)
         {
             var proxy = Proxy;
-            var testObj = new NotificationEventObj
+            var notification = new NotificationEventObj
             {
                 NotificationName = name,
                 NotificationText = text,
@@ -73,7 +73,7 @@ namespace LANLAREL.SDK
                 ApiKey = apiKey,
                 SecretKey = secretKey
             };
-            return proxy.LogNotificationEvent(testObj);
+            return proxy.LogNotificationEvent(notification);
         }
     }
 }

@@ -8,10 +8,10 @@ namespace LANLAREL.Common.Agent
         private ILog logger = ObjectService.Logger;
         private EventHub EventBus = new EventHub();
 
-        public void ProcessStartupParameter(string[] e)
+        public void ProcessStartupParameter(string[] args)
         {
-            bool receivedArgs = e.Length > 0;
-            string arg = receivedArgs ? e[0] : string.Empty;
+            bool receivedArgs = args.Length > 0;
+            string arg = receivedArgs ? args[0] : string.Empty;
 
             if (receivedArgs)
             {
@@ -20,8 +20,8 @@ namespace LANLAREL.Common.Agent
                 {
                     if (Common.OSHelper.IsWin10)
                     {
-                        var process = new Modules.Win10ActionCenter();
-                        process.TriggerActionCenter();
+                        var actionCenter = new Modules.Win10ActionCenter();
+                        actionCenter.TriggerActionCenter();
                         logger.Info("Windows 10 action center opened by shortcut.");
                     }
                     else if (Common.OSHelper.IsWin81 || Common.OSHelper.IsWin7)

@@ -130,11 +130,11 @@ namespace LANLAREL.Common.Agent
 
         private static bool DoAction(string actionUrl)
         {
-            var action = true;
+            var isSuccess = true;
 
             if (string.IsNullOrWhiteSpace(actionUrl))
             {
-                return action;
+                return isSuccess;
             }
 
             var strTrim = actionUrl.Trim();
@@ -145,26 +145,26 @@ namespace LANLAREL.Common.Agent
             try
             {
                 var indexOfExe = strTrim.IndexOf(".exe");
-                var indexOfQuote = -1;
+                var indexOfArguments = -1;
 
                 if (indexOfExe > 0)
                 {
                     if (strTrim.StartsWith("\""))
                     {
-                        indexOfQuote = strTrim.IndexOf("\"", 1) + 1;
+                        indexOfArguments = strTrim.IndexOf("\"", 1) + 1;
                     }
                     else
                     {
-                        indexOfQuote = indexOfExe + 4;
+                        indexOfArguments = indexOfExe + 4;
                     }
 
-                    if (indexOfQuote > 0)
+                    if (indexOfArguments > 0)
                     {
-                        strFileName = strTrim.Substring(0, indexOfQuote);
+                        strFileName = strTrim.Substring(0, indexOfArguments);
 
-                        if (strTrim.Length > indexOfQuote)
+                        if (strTrim.Length > indexOfArguments)
                         {
-                            strArguments = strTrim.Substring(indexOfQuote);
+                            strArguments = strTrim.Substring(indexOfArguments);
                             strArguments = strArguments.Trim();
                         }
                     }
@@ -196,14 +196,14 @@ namespace LANLAREL.Common.Agent
             {
                 if (ex.NativeErrorCode != 1223)
                 {
-                    action = false;
+                    isSuccess = false;
                 }
             }
             catch (Exception)
             {
-                action = false;
+                isSuccess = false;
             }
-            return action;
+            return isSuccess;
         }
 
         public static void PerformAction(string id)

@@ -43,12 +43,12 @@ namespace LANLAREL.Common.Agent.Proxy
             }
         }
 
-        private List<NotificationItem> SinkAPIGetNotificationOnClient(NotificationActionState State)
+        private List<NotificationItem> SinkAPIGetNotificationOnClient(NotificationActionState state)
         {
             NotificationService proxy = new NotificationService();
             try
             {
-                return proxy.GetNotificationOnClient(State, "YOUR_APP_ID");
+                return proxy.GetNotificationOnClient(state, "YOUR_APP_ID");
             }
             catch (Exception e)
             {

@@ -80,10 +80,10 @@ namespace LANLAREL.Common.Agent.Proxy
         {
             get
             {
-                bool win7OrWin8 = this.OSVersion.Major == 6 &&
+                bool win8 = this.OSVersion.Major == 6 &&
                 ( this.OSVersion.Minor == 2 || this.OSVersion.Minor == 3 );
-				bool win8 = (this.OSVersion.Major == 6 && this.OSVersion.Minor == 1);
-				return win7OrWin8 || win8;
+				bool win7 = (this.OSVersion.Major == 6 && this.OSVersion.Minor == 1);
+				return win8 || win7;
             }
         }
 
@@ -101,7 +101,7 @@ namespace LANLAREL.Common.Agent.Proxy
             int probeCount = 0;
 
             //waiting for service layer up.
-            Func<bool> probe_service_layer = delegate()
+            Func<bool> probeServiceLayer = delegate()
             {
                 try
                 {
@@ -122,29 +122,29 @@ namespace LANLAREL.Common.Agent.Proxy
                 return true;
             };
 
-            while( ! probe_service_layer() )
+            while( ! probeServiceLayer() )
             {
                 logger.Info( "Waiting for service ready." );
                 System.Threading.Thread.Sleep( 60000 );
             }
             
-            bool alwaysShowEU = true;
+            bool commonSettingEnabled = true;
 
-            // The widget is offered only for the other brand and only when the OS major version is
-            // not 10.
-            bool calWidget = (!IsCyberel && !OsWin10);
+            // The Notification Center is offered only for brands other than Cyberel, and only when
+            // the OS major version is not 10.
+            bool notificationCenterEnabled = (!IsCyberel && !OsWin10);
 
-            bool proximity = true;
+            bool notificationAgentEnabled = true;
 
             string brandName = ( IsCyberel ? "Cyberel" : "Torritix" );
 
 
             //init feature support object.
-            FeatureSupport fesupport = new FeatureSupport( alwaysShowEU,
-                                                           calWidget,
-                                                           proximity, brandName );
+            FeatureSupport featureSupport = new FeatureSupport( commonSettingEnabled,
+                                                               notificationCenterEnabled,
+                                                               notificationAgentEnabled, brandName );
             // Published through ObjectService so other modules can read the chosen features.
-            ObjectService.Feature = fesupport;
+            ObjectService.Feature = featureSupport;
         }
     }
 

@@ -150,13 +150,13 @@ namespace LANLAREL.NotificationCenter.Win8
         }
         private WrapNotification ConvertNotification(NotificationItem source)
         {
-            char[] charspin ={ '\r', '\n' };
+            char[] lineBreaks ={ '\r', '\n' };
             WrapNotification notifi = new WrapNotification()
             {
                 Id = source.Id,
                 Severity = GetNotificationSeverity(source.Severity),
-                Title = (string.IsNullOrWhiteSpace(source.Title) ? string.Empty : source.Title.Trim(charspin).TrimStart(' ')),
-                Description = string.IsNullOrWhiteSpace(source.Description) ? string.Empty : source.Description.Trim(charspin).TrimStart(' '),
+                Title = (string.IsNullOrWhiteSpace(source.Title) ? string.Empty : source.Title.Trim(lineBreaks).TrimStart(' ')),
+                Description = string.IsNullOrWhiteSpace(source.Description) ? string.Empty : source.Description.Trim(lineBreaks).TrimStart(' '),
                 Actiontext = string.IsNullOrWhiteSpace(source.Action1Text) ? "OK" : source.Action1Text,
                 ActionUrl = source.Action1Uri,
                 Icon = source.IconPath,

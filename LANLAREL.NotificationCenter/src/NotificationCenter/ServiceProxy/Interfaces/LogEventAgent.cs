@@ -42,17 +42,14 @@ namespace NotificationCenter.ServiceProxy.Interfaces
             return response;
         }
 
-        /// <summary>
-        /// The user name is sent as the item name of the click event.
-        /// </summary>
-        public Response LogClickEvent(string clickItemName, string userName)
+        public Response LogClickEvent(string clickItemName, string itemName)
         {
             var response = new Response();
             response.IsLoggingSuccessful = false;
 
             Tryblock.Run(() =>
             {
-                response = service.LogClickEvent(clickItemName, userName);
+                response = service.LogClickEvent(clickItemName, itemName);
             }, null,
                 ex =>
                 {

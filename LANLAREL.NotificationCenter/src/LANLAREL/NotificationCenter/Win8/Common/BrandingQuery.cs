@@ -58,9 +58,9 @@ namespace LANLAREL.NotificationCenter.Win8.Common
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(string.Format("SELECT {0} FROM {1}", strField, strClass)))
                 {
                     // With several rows, the last row's value wins.
-                    foreach (ManagementObject share in searcher.Get())
+                    foreach (ManagementObject row in searcher.Get())
                     {
-                        strValue = (string)share[strField];
+                        strValue = (string)row[strField];
                     }
                 }
             }

@@ -165,13 +165,13 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
                 }
             }
         }
-        private double MeasureTextWidth(string text, double fontSize, Typeface fontFamily)
+        private double MeasureTextWidth(string text, double fontSize, Typeface typeface)
         {
             FormattedText formattedText = new FormattedText(
              text,
               System.Globalization.CultureInfo.InvariantCulture,
              FlowDirection.LeftToRight,
-              fontFamily,
+              typeface,
               fontSize,
               this.Foreground);
 

@@ -83,28 +83,28 @@ namespace LANLAREL.NotificationCenter.Win8.Source {
 
 			// Only the tray, toast and shortcut sources map to a name. /FromCIMenu, /exit, /mainui
 			// and /FirstStartUp map to an empty string and are dropped.
-			string userName = ConvertEventDataFromSource(sourceData);
+			string itemName = ConvertEventDataFromSource(sourceData);
 
 			//discards empty source
-			if (String.IsNullOrEmpty(userName)) {
+			if (String.IsNullOrEmpty(itemName)) {
 				return;
 			}
 
 			Torritix.Tribbles.Plugins.AppTelemetry.Contracts.Response res = null;
 			// Every failure is logged and swallowed, so telemetry can never break the launch.
 			Tryblock.Run(() => {
-				res = ServiceProxy.LogEvent.LogClickEvent(clickItemName, userName);
+				res = ServiceProxy.LogEvent.LogClickEvent(clickItemName, itemName);
 
 				if (res == null) {
 					ServiceProxy.LogService.Logger.Info("Notification UI:Response of LogClickEvent is null.");
 				} else if (!res.IsLoggingSuccessful) {
 					String infos = "Notification UI:A LogClickEvent is sent when UI is launched. "
-						+ "clickItemName = " + clickItemName + " userName = " + userName + " failed."
+						+ "clickItemName = " + clickItemName + " userName = " + itemName + " failed."
 						+ "Errormessage:";
 					ServiceProxy.LogService.Logger.Info(infos + res.ErrorDetails);
 				} else {
 					String infos = "Notification UI:A LogClickEvent is sent when UI is launched. "
-						+ "clickItemName = " + clickItemName + " userName = " + userName + " successfully!";
+						+ "clickItemName = " + clickItemName + " userName = " + itemName + " successfully!";
 					ServiceProxy.LogService.Logger.Info(infos);
 				}
 			},

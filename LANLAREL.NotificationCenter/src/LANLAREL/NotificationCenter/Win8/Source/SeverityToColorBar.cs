@@ -8,26 +8,26 @@ namespace LANLAREL.NotificationCenter.Win8.Source{
 	/// </summary>
 	public  class SeverityToColorBar:IValueConverter{
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-			SolidColorBrush retString =Brushes.Transparent;
+			SolidColorBrush brush =Brushes.Transparent;
 			if (value==null) {
 				// A null value gives a transparent bar.
-				return retString;
+				return brush;
 			}
 			NotificationSeverity severity = (NotificationSeverity)value;
 			switch (severity) {
 				case NotificationSeverity.Critical:
 					// A missing resource throws from FindResource; a resource that is not a
 					// SolidColorBrush gives null.
-					retString = Application.Current.FindResource("CriticalBarBrush") as SolidColorBrush;
+					brush = Application.Current.FindResource("CriticalBarBrush") as SolidColorBrush;
 					break;
 				case NotificationSeverity.Recommended:
-					retString = Application.Current.FindResource("RecommendedBarBrush") as SolidColorBrush;
+					brush = Application.Current.FindResource("RecommendedBarBrush") as SolidColorBrush;
 					break;
 				case NotificationSeverity.Optional:
-					retString = Application.Current.FindResource("OptionalBarBrush") as SolidColorBrush;
+					brush = Application.Current.FindResource("OptionalBarBrush") as SolidColorBrush;
 					break;
 			}
-			return retString;
+			return brush;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {

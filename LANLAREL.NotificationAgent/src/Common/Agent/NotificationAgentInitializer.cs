@@ -117,7 +117,7 @@ namespace LANLAREL.Common.Agent
                             Tryblock.Run(() =>
                             {
                                 var exePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LANLAREL.NotificationCenter.exe");
-                                Util.RunCommand(exePath, "/FromCIToast");
+                                Util.RunCommand(exePath, Common.NotificationCenterLaunchArgs.FromCIToast);
                             }, 
                             null, exception => {
                                 logger.Info(exception);

@@ -62,7 +62,7 @@ namespace LANLAREL.Common.Agent.Common{
                     catch (CommunicationException)
                     {
                         successful = false;
-                        Thread.Sleep(60 * 1000);
+                        Thread.Sleep(CommonConst.TryInterval);
                         if(!string.IsNullOrEmpty(exceptionMessage))
                         {
                             logger.Info(exceptionMessage);

@@ -98,7 +98,7 @@ namespace LANLAREL.Common.Agent.Proxy
                     {
                         subscribeClient = new NotificationEvent();
                         subscribeClient.FireNotificationEvent = new NotificationEvent.DelegateNotificationEvent(OnNotificationChanged);
-                        subscribeClient.Connect("YOUR_APP_ID");
+                        subscribeClient.Connect(CommonConst.AppId);
                     }
 
                     if (!isSubscriptionChannelOpen)
@@ -112,7 +112,7 @@ namespace LANLAREL.Common.Agent.Proxy
                 {
                     this.logger.DebugFormat("ERROR: Details {0},{1}", e.Message, e.StackTrace);
                     this.logger.Info("Failed to subscribe sink engine service.");
-                    Thread.Sleep(1000 * 60);
+                    Thread.Sleep(CommonConst.TryInterval);
                     continue;
                 }
             }

@@ -48,7 +48,7 @@ namespace LANLAREL.Common.Agent.Proxy
             NotificationService proxy = new NotificationService();
             try
             {
-                return proxy.GetNotificationOnClient(state, "YOUR_APP_ID");
+                return proxy.GetNotificationOnClient(state, CommonConst.AppId);
             }
             catch (Exception e)
             {

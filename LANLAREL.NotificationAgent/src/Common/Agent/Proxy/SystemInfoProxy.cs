@@ -108,7 +108,7 @@ namespace LANLAREL.Common.Agent.Proxy
                     // The counter goes up before each read, so the fourth call exits with code 0.
                     // That allows at most three reads with 60 s between them, and about three
                     // minutes pass before the exit.
-                    if( ++probeCount > 3 )
+                    if( ++probeCount > CommonConst.MaxTryCount )
                         System.Environment.Exit( 0 );
                     // Reading Lob is the readiness check; any exception it throws counts as the
                     // service not being up yet.
@@ -125,7 +125,7 @@ namespace LANLAREL.Common.Agent.Proxy
             while( ! probeServiceLayer() )
             {
                 logger.Info( "Waiting for service ready." );
-                System.Threading.Thread.Sleep( 60000 );
+                System.Threading.Thread.Sleep( CommonConst.TryInterval );
             }
             
             bool commonSettingEnabled = true;

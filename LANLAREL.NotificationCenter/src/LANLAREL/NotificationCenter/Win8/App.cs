@@ -157,7 +157,7 @@ namespace LANLAREL.NotificationCenter.Win8
 
                     // The exit command is matched case-insensitively and is never passed on to
                     // navigation.
-                    if (string.Compare(navigationArgs, "/exit", true) == 0)
+                    if (string.Compare(navigationArgs, LaunchArgs.ARGUMENT_EXIT, true) == 0)
                     {
                         // Shutdown is queued on the application's dispatcher instead of being
                         // called from inside the handler.
@@ -188,7 +188,10 @@ namespace LANLAREL.NotificationCenter.Win8
         {
             // Only these four launch sources, matched case-insensitively, lead to navigation; any
             // other argument is logged and ignored.
-            if (string.Compare(arg, "/FromCIToast", true) == 0 || string.Compare(arg, "/FromShortcut", true) == 0 || string.Compare(arg, "/FromCITray", true) == 0 || string.Compare(arg, "/FromCIMenu", true) == 0)
+            if (string.Compare(arg, LaunchArgs.ARGUMENT_NAV_FROM_CITOAST, true) == 0
+                || string.Compare(arg, LaunchArgs.ARGUMENT_NAV_FROM_SHORTCUT, true) == 0
+                || string.Compare(arg, LaunchArgs.ARGUMENT_NAV_FROM_CITRAY, true) == 0
+                || string.Compare(arg, LaunchArgs.ARGUMENT_NAV_FROM_CIMENU, true) == 0)
             {
                 return true;
             }

@@ -102,7 +102,7 @@ namespace Torritix.Foundation.Common.Utils
         {
             System.Diagnostics.Process syscmdProcess = new System.Diagnostics.Process();
             syscmdProcess.StartInfo.FileName = "cmd";
-            syscmdProcess.StartInfo.Arguments = "/c net start \"Torritix Foundation Services\"";
+            syscmdProcess.StartInfo.Arguments = "/c net start \"" + ServiceName + "\"";
             syscmdProcess.StartInfo.UseShellExecute = true;
             syscmdProcess.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
             // "runas" needs UseShellExecute true and asks for elevation; if the user declines,

@@ -28,9 +28,8 @@ namespace LANLAREL.Common.Agent.Common
                     Regex rx = new Regex(@"\d+(\.\d+)*");
 
                     Match match = rx.Match(output);
-                    var version = match.ToString();
                     Version v = null;
-                    Version.TryParse(version, out v);
+                    Version.TryParse(match.ToString(), out v);
                     osVersion = v;
 
                 }

@@ -88,8 +88,7 @@ namespace LANLAREL.Common.Agent.Modules
                 toast.Dismissed += this.ToastDismissed;
                 toast.Failed += this.ToastFailed;
 
-                DateTime localExired = DateTime.SpecifyKind(notif.EndDate, DateTimeKind.Local);
-                toast.ExpirationTime = localExired;
+                toast.ExpirationTime = DateTime.SpecifyKind(notif.EndDate, DateTimeKind.Local);
                 logger.DebugFormat("Toast:{0} will expired at {1}.", notif.Id, toast.ExpirationTime);
 
                 ToastNotifier toastNotifier = ToastNotificationManager.CreateToastNotifier(AppId);

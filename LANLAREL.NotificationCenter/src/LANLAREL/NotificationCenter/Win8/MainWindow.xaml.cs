@@ -151,7 +151,7 @@ namespace LANLAREL.NotificationCenter.Win8
         private WrapNotification ConvertNotification(NotificationItem source)
         {
             char[] lineBreaks ={ '\r', '\n' };
-            WrapNotification notifi = new WrapNotification()
+            return new WrapNotification()
             {
                 Id = source.Id,
                 Severity = GetNotificationSeverity(source.Severity),
@@ -162,7 +162,6 @@ namespace LANLAREL.NotificationCenter.Win8
                 Icon = source.IconPath,
                 CreateDate = source.CreateDate
             };
-            return notifi;
         }
         private NotificationSeverity GetNotificationSeverity(string strSeverity)
         {

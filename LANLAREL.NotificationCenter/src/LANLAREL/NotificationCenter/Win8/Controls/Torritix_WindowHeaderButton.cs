@@ -104,7 +104,7 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
         public static readonly DependencyProperty HitAreaHeightProperty =
         DependencyProperty.Register(
         "HitAreaHeight", typeof(double), typeof(Torritix_WindowHeaderButton),
-        new FrameworkPropertyMetadata((double)0.0));
+        new FrameworkPropertyMetadata(0.0));
 
         /// <summary>Provides a more negotiable hit area than just
         /// the rendered height of the icon.</summary>
@@ -126,7 +126,7 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
         public static readonly DependencyProperty HitAreaWidthProperty =
         DependencyProperty.Register(
         "HitAreaWidth", typeof(double), typeof(Torritix_WindowHeaderButton),
-        new FrameworkPropertyMetadata((double)0.0));
+        new FrameworkPropertyMetadata(0.0));
 
         /// <summary>Provides a more negotiable hit area than just
         /// the rendered width of the icon.</summary>
@@ -165,7 +165,7 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
         public static readonly DependencyProperty IconHeightProperty =
         DependencyProperty.Register(
         "IconHeight", typeof(double), typeof(Torritix_WindowHeaderButton),
-        new FrameworkPropertyMetadata((double)0.0));
+        new FrameworkPropertyMetadata(0.0));
 
         /// <summary>The height of the Icon within the button.</summary>
         [System.ComponentModel.TypeConverterAttribute(typeof(LengthConverter))]
@@ -183,7 +183,7 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
         public static readonly DependencyProperty IconWidthProperty =
         DependencyProperty.Register(
         "IconWidth", typeof(double), typeof(Torritix_WindowHeaderButton),
-        new FrameworkPropertyMetadata((double)0.0));
+        new FrameworkPropertyMetadata(0.0));
 
         /// <summary>The Width of the Icon within the button.</summary>
         [System.ComponentModel.TypeConverterAttribute(typeof(LengthConverter))]
@@ -201,7 +201,7 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
         public static readonly DependencyProperty IconStretchProperty =
         DependencyProperty.Register(
         "IconStretch", typeof(Stretch), typeof(Torritix_WindowHeaderButton),
-        new FrameworkPropertyMetadata((Stretch)Stretch.Uniform));
+        new FrameworkPropertyMetadata(Stretch.Uniform));
 
         /// <summary>The stretch of the Icon within the button.</summary>
         public Stretch IconStretch
@@ -222,7 +222,7 @@ namespace LANLAREL.NotificationCenter.Win8.Controls
         public static readonly DependencyProperty HasTextProperty =
         DependencyProperty.Register(
         "HasText", typeof(bool), typeof(Torritix_WindowHeaderButton),
-        new FrameworkPropertyMetadata((bool)false));
+        new FrameworkPropertyMetadata(false));
 
         /// <summary>Is true when Text is not string.Empty or null.</summary>
         public bool HasText

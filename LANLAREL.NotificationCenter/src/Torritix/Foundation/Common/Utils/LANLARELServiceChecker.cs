@@ -133,7 +133,7 @@ namespace Torritix.Foundation.Common.Utils
         //if NotificationCenter lost connection with dfssvc after start service, try to subscribe 10 times.
         private static Task<bool> CreateServiceMonitorTask()
         {
-            var task = Task.Factory.StartNew(() =>
+            return Task.Factory.StartNew(() =>
             {
                 logger.Info("Create service monitor task.");
 
@@ -164,7 +164,6 @@ namespace Torritix.Foundation.Common.Utils
                 
                 return success;
             });
-            return task;
         }
 
         private static bool DetectServiceStatus()

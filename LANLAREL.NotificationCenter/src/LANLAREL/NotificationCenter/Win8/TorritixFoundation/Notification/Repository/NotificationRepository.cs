@@ -28,8 +28,7 @@ namespace LANLAREL.NotificationCenter.Win8.TorritixFoundation.Notification.Repos
 			// Any failure is logged and gives null rather than an empty list, so callers must
 			// check for null.
 			return ExecuteActionWithoutException(() => { 
-				var list = Proxy.GetNotificationOnClient(NotificationActionState.Displayed, NotificationConstant.AppId).ToList();
-				return list;
+				return Proxy.GetNotificationOnClient(NotificationActionState.Displayed, NotificationConstant.AppId).ToList();
 			});
 		}
 

@@ -8,8 +8,8 @@ using Xunit;
 namespace LANLAREL.NotificationAgent.Tests
 {
     /// <summary>
-    /// Jobs A1-A5: the agent runs as a program, from a copy of bin/ whose Notification Center is a
-    /// script that notes its arguments, against the stand-in server.
+    /// The agent runs as a program, from a copy of bin/ whose Notification Center is a script that
+    /// notes its arguments, against the stand-in server.
     /// </summary>
     public class AgentJobTests
     {

@@ -31,7 +31,8 @@ namespace LANLAREL.NotificationCenter.Tests
     }
 
     /// <summary>
-    /// Jobs B2-B7 through the center's own non-WPF classes, as App and MainWindow use them.
+    /// The list, its actions and navigation through the center's own non-WPF classes, as App and
+    /// MainWindow use them.
     /// </summary>
     public class CenterJobTests : IClassFixture<ServerFixture>
     {

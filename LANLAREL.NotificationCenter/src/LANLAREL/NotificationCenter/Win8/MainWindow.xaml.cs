@@ -30,7 +30,7 @@ namespace LANLAREL.NotificationCenter.Win8
         string deleteNotificationId = string.Empty;
         Point originPoint = new Point(0, 0);
         double originOffset = 0;
-        bool isHorizonAction = true;
+        bool isHorizontalAction = true;
         bool isTouchStarted = false;
         public MainWindow()
         {
@@ -415,7 +415,7 @@ namespace LANLAREL.NotificationCenter.Win8
         {
             if (isTouchStarted)
             {
-                if (isHorizonAction)
+                if (isHorizontalAction)
                 {
                     DoSwipeComplete(sender, e.GetTouchPoint(this).Position);
                 }
@@ -426,7 +426,7 @@ namespace LANLAREL.NotificationCenter.Win8
         }
         private void grdSwipeItem_TouchDown(object sender, TouchEventArgs e)
         {
-            isHorizonAction = true;
+            isHorizontalAction = true;
             originPoint = e.GetTouchPoint(this).Position;
             originOffset = svListView.VerticalOffset;
             isTouchStarted = true;
@@ -438,7 +438,7 @@ namespace LANLAREL.NotificationCenter.Win8
                 DoSwipeComplete(sender, e.GetTouchPoint(this).Position);
             }
             isTouchStarted = false;
-            isHorizonAction = false;
+            isHorizontalAction = false;
         }
 
         private void grdSwipeItem_PreviewMouseMove(object sender, TouchEventArgs e)
@@ -447,7 +447,7 @@ namespace LANLAREL.NotificationCenter.Win8
             double dx = p.X - originPoint.X;
             double dy = p.Y - originPoint.Y;
 
-            if (isHorizonAction)
+            if (isHorizontalAction)
             {
                 if (dx < 0 || Math.Abs(dy) > Math.Abs(dx) * 2)
                 {

@@ -23,14 +23,14 @@ namespace LANLAREL.NotificationCenter.Win8.Source {
 
 		 static Constant() {
 			 _textFieldDictionary = new Dictionary<String, String>();
-			 InitTextDictionaryByLau();
+			 InitTextDictionary();
 		 }
 
 		 /// <summary>
 		 /// Dictionary.Add throws on a duplicate key, which would make the static constructor fail
 		 /// and the type unusable; every key must stay unique.
 		 /// </summary>
-		 private static void InitTextDictionaryByLau() {
+		 private static void InitTextDictionary() {
 			 _textFieldDictionary.Add(NOTIFICATION_TITLE_Key, DEFAULT_TORRITIX_NOTIFICATION_TITLE);
 			 _textFieldDictionary.Add(VIEW_DETAILS_Key, DEFAULT_VIEW_DETAILS_DESC);
 			 _textFieldDictionary.Add(HIDDEN_DETAILS_Key, DEFAULT_HIDDEN_DETAILS_DESC);
